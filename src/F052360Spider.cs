@@ -71,7 +71,7 @@ namespace HouseClient.WebInfoExtracter.Website
                     continue;
 
                     HtmlElement titleLink = null;
-                    if (OpenlabHtmlHelper.TryGetTopHtmlElement(node, "a", out titleLink))
+                    if (OpenlabHtmlHelper.TryGetTopHtmlElement(node, "a", ref titleLink))
                     {
                         RemindHouseInfo info = new RemindHouseInfo(listpager.Key);
 

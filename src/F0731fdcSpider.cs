@@ -83,9 +83,9 @@ namespace HouseClient.WebInfoExtracter.Website
 
             // The sale-list container is tried first and the rent-list container second, so one
             // method handles both list types.
-            if (!OpenlabHtmlHelper.TryGetHtmlElement(listpager.CurrPageHtmlDoc, TryGetHEByTagEnum.属性, "div", "list-cont list-sale-cont", out RootEle))
+            if (!OpenlabHtmlHelper.TryGetHtmlElement(listpager.CurrPageHtmlDoc, TryGetHEByTagEnum.属性, "div", "list-cont list-sale-cont", ref RootEle))
             {
-                OpenlabHtmlHelper.TryGetHtmlElement(listpager.CurrPageHtmlDoc, TryGetHEByTagEnum.属性, "div", "list-cont list-rent-cont", out RootEle);
+                OpenlabHtmlHelper.TryGetHtmlElement(listpager.CurrPageHtmlDoc, TryGetHEByTagEnum.属性, "div", "list-cont list-rent-cont", ref RootEle);
             }
 
             if (RootEle != null)
@@ -99,7 +99,7 @@ namespace HouseClient.WebInfoExtracter.Website
                     }
 
                     HtmlElement titleLink  = null;
-                    if (OpenlabHtmlHelper.TryGetTopHtmlElement(item, "a", out titleLink))
+                    if (OpenlabHtmlHelper.TryGetTopHtmlElement(item, "a", ref titleLink))
                     {
                         RemindHouseInfo info = new RemindHouseInfo(listpager.Key);
 
@@ -109,13 +109,13 @@ namespace HouseClient.WebInfoExtracter.Website
 
                         //时间 <div class="time"><i class="icon_refresh_s"></i>今天 10:27</div>
                         HtmlElement timeArea = null;
-                        if (OpenlabHtmlHelper.TryGetHtmlElement(item, TryGetHEByTagEnum.属性, "div", "time", out timeArea))
+                        if (OpenlabHtmlHelper.TryGetHtmlElement(item, TryGetHEByTagEnum.属性, "div", "time", ref timeArea))
                         {
                             string strTime = string.Empty;
                             // The time text sits after the icon tag, for example "今天 10:27". Only
                             // listings whose time parses are kept, so a listing without a time is
                             // dropped.
-                            if (CrawlHelper.TrySubString3(timeArea.HTML, "/>", "<", out strTime))
+                            if (CrawlHelper.TrySubString3(timeArea.HTML, "/>", "<", ref strTime))
                             {
                                 if (PerDataExtracter.TryParseTime(strTime, ref info))
                                 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Openlab.Utils.WebCrawl;
 using HouseClient;
 using Openlab.Utils.Html;
-using HouseClient.DAL;
 
 namespace HouseClient.WebInfoExtracter.Website
 {

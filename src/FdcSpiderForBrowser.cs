@@ -54,15 +54,15 @@ namespace HouseClient.WebInfoExtracter.Website
             // Most fields below are searched only inside the block between the house_intro and
             // house_detail markers. If that block is missing, these searches run against an empty
             // or unset string and simply find nothing.
-            CrawlHelper.TrySubString1(context.Html,"\"house_intro\"", "\"house_detail\"",out strHtml);
+            CrawlHelper.TrySubString1(context.Html,"\"house_intro\"", "\"house_detail\"",ref strHtml);
 
             //01标题
             string strTitle = string.Empty;
-            if (CrawlHelper.TrySubString1(strHtml, "\"title\"", "</h1>", out strTitle))
+            if (CrawlHelper.TrySubString1(strHtml, "\"title\"", "</h1>", ref strTitle))
             {
                 // The first cut ends at the closing h1; this second cut drops everything up to the
                 // opening h1 so only the heading text remains.
-                if (CrawlHelper.TrySubString1(strTitle, "<h1>", "", out strTitle))
+                if (CrawlHelper.TrySubString1(strTitle, "<h1>", "", ref strTitle))
                 {
                     data.Title = CrawlHelper.ClearHTML(strTitle);
                 }
@@ -72,11 +72,11 @@ namespace HouseClient.WebInfoExtracter.Website
             string strPrice = string.Empty;
             // The rent price label ends in "金：" and the sale price label in "价：". The rent label
             // is tried first, and only one of the two is parsed.
-            if (CrawlHelper.TrySubString1(strHtml, "金：", "</em>", out strPrice))
+            if (CrawlHelper.TrySubString1(strHtml, "金：", "</em>", ref strPrice))
             {
                 PerDataExtracter.TryParsePrice(strPrice, ref data);
             }
-            else if (CrawlHelper.TrySubString1(strHtml, "价：", "</em>", out strPrice))
+            else if (CrawlHelper.TrySubString1(strHtml, "价：", "</em>", ref strPrice))
             {
                 PerDataExtracter.TryParsePrice(strPrice, ref data);
             }
@@ -85,33 +85,33 @@ namespace HouseClient.WebInfoExtracter.Website
             string strBuildArea = string.Empty;
             // The area text is cut at the first "m", so a value such as "89.5m²" yields "89.5".
             // Any earlier "m" in the markup would shorten the cut.
-            if (CrawlHelper.TrySubString1(strHtml, "积：", "m", out strBuildArea))
+            if (CrawlHelper.TrySubString1(strHtml, "积：", "m", ref strBuildArea))
             {
                 PerDataExtracter.TryParseBuildArea(strBuildArea, ref data);
             }
 
             //04户型
             string strHouseType = string.Empty;
-            if (CrawlHelper.TrySubString1(strHtml, "型：", "</li>", out strHouseType))
+            if (CrawlHelper.TrySubString1(strHtml, "型：", "</li>", ref strHouseType))
             {
                 PerDataExtracter.TryParseHouseType1(strHouseType, ref data);
             }
 
             //05楼层
             string strHouseFloor = string.Empty;
-            if (CrawlHelper.TrySubString1(strHtml, "层：", "</li>", out strHouseFloor))
+            if (CrawlHelper.TrySubString1(strHtml, "层：", "</li>", ref strHouseFloor))
             {
                 // A floor value such as "5/18（高层）" is cut at the full-width bracket, so only
                 // "5/18" reaches the floor parser.
                 if (CrawlHelper.ContainsString(strHouseFloor,"（"))
-                    CrawlHelper.TrySubString1(strHouseFloor, "", "（", out strHouseFloor);
+                    CrawlHelper.TrySubString1(strHouseFloor, "", "（", ref strHouseFloor);
                 PerDataExtracter.TryParseHouseFloor(strHouseFloor, ref data);
             }
             //06 区域，城区
             string strArea = string.Empty;
             // The breadcrumb is taken from the whole page, not the intro block. Each closing
             // anchor becomes ';' so the link texts can be split after the tags are stripped.
-            if (CrawlHelper.TrySubString1(context.Html, "当前位置：", "</div>", out strArea))
+            if (CrawlHelper.TrySubString1(context.Html, "当前位置：", "</div>", ref strArea))
             {
                 strArea = strArea.Replace("</a>", ";");
                 strArea = CrawlHelper.ClearHTML(strArea);
@@ -129,19 +129,19 @@ namespace HouseClient.WebInfoExtracter.Website
             }
 
             //07 物业描述
-            if (CrawlHelper.TrySubString1(strHtml, "区：", "</li>", out strArea)
-                || CrawlHelper.TrySubString1(strHtml, "小区名称：", "</li>", out strArea))
+            if (CrawlHelper.TrySubString1(strHtml, "区：", "</li>", ref strArea)
+                || CrawlHelper.TrySubString1(strHtml, "小区名称：", "</li>", ref strArea))
             {
                 // Only text inside full-width brackets becomes CommName. Wymc and the characters
                 // "区" and "片" are then stripped from it, so CommName depends on Wymc being set
                 // first.
-                if (CrawlHelper.TrySubString1(strArea, "（", "）", out strArea))
+                if (CrawlHelper.TrySubString1(strArea, "（", "）", ref strArea))
                     data.CommName = CrawlHelper.ClearHtmlAndStrings(strArea, data.Wymc, "区", "片");
             }
 
             //08 地址    
-            if (CrawlHelper.TrySubString1(strHtml, "置：", "</li>", out strArea)
-                || CrawlHelper.TrySubString1(strHtml, "址：", "</li>", out strArea))
+            if (CrawlHelper.TrySubString1(strHtml, "置：", "</li>", ref strArea)
+                || CrawlHelper.TrySubString1(strHtml, "址：", "</li>", ref strArea))
             {
                 // When CommName is set, this cleaned value is replaced by "CommName-raw text", and
                 // that combined string is cleaned again below.
@@ -163,14 +163,14 @@ namespace HouseClient.WebInfoExtracter.Website
             string strCustomer = string.Empty;
             // The contact name and the phone both start at the same "联系方式：" label. The name ends
             // at the first <i> and the phone is the text inside the span.
-            if (CrawlHelper.TrySubString1(strHtml, "联系方式：", "<i>", out strCustomer))
+            if (CrawlHelper.TrySubString1(strHtml, "联系方式：", "<i>", ref strCustomer))
             {
                 data.CustomerData.Customer = CrawlHelper.ClearHTML(strCustomer);
             }
             //10 方式
-            if (CrawlHelper.TrySubString1(strHtml, "联系方式：", "</span>", out strCustomer))
+            if (CrawlHelper.TrySubString1(strHtml, "联系方式：", "</span>", ref strCustomer))
             {
-                if (CrawlHelper.TrySubString1(strCustomer, "<span>", "", out strCustomer))
+                if (CrawlHelper.TrySubString1(strCustomer, "<span>", "", ref strCustomer))
                 {
                     data.CustomerData.CustomerTel = CrawlHelper.ClearHTML(strCustomer);
                 }
@@ -191,9 +191,9 @@ namespace HouseClient.WebInfoExtracter.Website
 
                 // 装修 + 朝向             
                 string strRoom = string.Empty;
-                if (CrawlHelper.TrySubString1(strHtml, "况：", "<cite>", out strRoom))
+                if (CrawlHelper.TrySubString1(strHtml, "况：", "<cite>", ref strRoom))
                 {
-                    if (CrawlHelper.TrySubString1(strRoom, "</span>", "", out strRoom))
+                    if (CrawlHelper.TrySubString1(strRoom, "</span>", "", ref strRoom))
                     {
                         // The text after the label span is split on spaces: the first word is
                         // fitment and the second is orientation. Fewer words leave those fields
@@ -209,7 +209,7 @@ namespace HouseClient.WebInfoExtracter.Website
 
                 //房龄
                 string strHouseAge = string.Empty;
-                if (CrawlHelper.TrySubString1(strHtml, "建成时间：", "年", out strHouseAge))
+                if (CrawlHelper.TrySubString1(strHtml, "建成时间：", "年", ref strHouseAge))
                 {
                     data.HouseAge = PerDataExtracter.ParseHouseYear(strHouseAge);
                 }
@@ -218,8 +218,8 @@ namespace HouseClient.WebInfoExtracter.Website
                 HtmlElement elementRoom = null;
                 // Sell pages use the oldhouse_basic block and rent pages use zufang_basic. Inside
                 // either one, only dd and div items with class "yes" are added as facilities.
-                if (OpenlabHtmlHelper.TryGetHtmlElement(context.HtmlDocument, TryGetHEByTagEnum.属性,"div", "oldhouse_basic", out elementRoom) 
-                    || OpenlabHtmlHelper.TryGetHtmlElement(context.HtmlDocument, TryGetHEByTagEnum.属性,"div", "zufang_basic", out elementRoom) )
+                if (OpenlabHtmlHelper.TryGetHtmlElement(context.HtmlDocument, TryGetHEByTagEnum.属性,"div", "oldhouse_basic", ref elementRoom) 
+                    || OpenlabHtmlHelper.TryGetHtmlElement(context.HtmlDocument, TryGetHEByTagEnum.属性,"div", "zufang_basic", ref elementRoom) )
                 {
                     foreach (HtmlElement item in elementRoom.GetElementsByTagName("dd"))
                     {
@@ -241,9 +241,9 @@ namespace HouseClient.WebInfoExtracter.Website
                 
                 //房屋描述、看房日期
                 HtmlElement elementContent = null;
-                if (OpenlabHtmlHelper.TryGetHtmlElement(context.HtmlDocument, TryGetHEByTagEnum.属性, "div", "detail_01", out elementContent))
+                if (OpenlabHtmlHelper.TryGetHtmlElement(context.HtmlDocument, TryGetHEByTagEnum.属性, "div", "detail_01", ref elementContent))
                 {
-                    if (OpenlabHtmlHelper.TryGetHtmlElement(elementContent, TryGetHEByTagEnum.属性, "div", "detail_box", out elementContent))
+                    if (OpenlabHtmlHelper.TryGetHtmlElement(elementContent, TryGetHEByTagEnum.属性, "div", "detail_box", ref elementContent))
                     {
                         // The description is stored as raw inner HTML, not cleaned text.
                         data.Content = elementContent.HTML;
@@ -252,7 +252,7 @@ namespace HouseClient.WebInfoExtracter.Website
 
                 //图片的获取
                 HtmlElement elementImage = null;
-                if (OpenlabHtmlHelper.TryGetHtmlElement(context.HtmlDocument, TryGetHEByTagEnum.属性, "div", "detail_02", out elementImage))
+                if (OpenlabHtmlHelper.TryGetHtmlElement(context.HtmlDocument, TryGetHEByTagEnum.属性, "div", "detail_02", ref elementImage))
                 {
                     PerDataExtracter.ParseHouseImageByMainHtmlElement(elementImage, ref data);
                 }

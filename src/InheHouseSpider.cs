@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Openlab.Utils.WebCrawl;
 using HouseClient;
 using Openlab.Utils.Html;
 

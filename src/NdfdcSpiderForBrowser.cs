@@ -54,9 +54,9 @@ namespace HouseClient.WebInfoExtracter.Website
 
             //房源标题
             string strTitle = string.Empty;
-            if (CrawlHelper.TrySubString1(context.Html, "\"pLR10\"", "</h1>", out strTitle))
+            if (CrawlHelper.TrySubString1(context.Html, "\"pLR10\"", "</h1>", ref strTitle))
             {
-                if (CrawlHelper.TrySubString1(strTitle, "<h1>", "", out strTitle))
+                if (CrawlHelper.TrySubString1(strTitle, "<h1>", "", ref strTitle))
                 {
                     data.Title = CrawlHelper.ClearHTML(strTitle);
                 }
@@ -66,18 +66,18 @@ namespace HouseClient.WebInfoExtracter.Website
             string strOtherInfo = string.Empty;
             // strOtherInfo holds the block from house_info up to the agent box. The price, area,
             // type, floor and browser-only fields below search only inside it.
-            if (CrawlHelper.TrySubString1(context.Html, "\"house_info\"", "\"de_pople\"", out strOtherInfo))
+            if (CrawlHelper.TrySubString1(context.Html, "\"house_info\"", "\"de_pople\"", ref strOtherInfo))
             {
             }
 
             //租金、面积、户型、楼层
             string strPrice = string.Empty;
             // The rent price label is tried first; the sale price label is the fallback.
-            if (CrawlHelper.TrySubString1(strOtherInfo, "租金：", "</span>", out strPrice))
+            if (CrawlHelper.TrySubString1(strOtherInfo, "租金：", "</span>", ref strPrice))
             {
                 PerDataExtracter.TryParsePrice(strPrice, ref data);
             }
-            else if (CrawlHelper.TrySubString1(strOtherInfo, "售价：", "</span>", out strPrice))
+            else if (CrawlHelper.TrySubString1(strOtherInfo, "售价：", "</span>", ref strPrice))
             {
                 PerDataExtracter.TryParsePrice(strPrice, ref data);
             }
@@ -85,21 +85,21 @@ namespace HouseClient.WebInfoExtracter.Website
             string strBuildArea = string.Empty;
             // The area value ends where the "户型" label starts, so it depends on the area and
             // layout fields being next to each other in the markup.
-            if (CrawlHelper.TrySubString1(strOtherInfo, "面积：", "户型", out strBuildArea))
+            if (CrawlHelper.TrySubString1(strOtherInfo, "面积：", "户型", ref strBuildArea))
             {
                 PerDataExtracter.TryParseBuildArea(strBuildArea, ref data);
             }
 
             ///户型
             string strHouseType = string.Empty;
-            if (CrawlHelper.TrySubString1(strOtherInfo, "户型：", "</tr>", out strHouseType))
+            if (CrawlHelper.TrySubString1(strOtherInfo, "户型：", "</tr>", ref strHouseType))
             {
                 PerDataExtracter.TryParseHouseType1(strHouseType, ref data);
             }
 
             //楼层
             string strHouseFloor = string.Empty;
-            if (CrawlHelper.TrySubString1(strOtherInfo, "楼层：", "</tr>", out strHouseFloor))
+            if (CrawlHelper.TrySubString1(strOtherInfo, "楼层：", "</tr>", ref strHouseFloor))
             {
                 PerDataExtracter.TryParseHouseFloor(strHouseFloor, ref data);
 
@@ -107,25 +107,25 @@ namespace HouseClient.WebInfoExtracter.Website
 
             //区域信息
             string strWymc = string.Empty;
-            if (CrawlHelper.TrySubString1(context.Html, "区域：", "类型", out strWymc))
+            if (CrawlHelper.TrySubString1(context.Html, "区域：", "类型", ref strWymc))
             {
                 data.Wymc = CrawlHelper.ClearHTML(strWymc);  
             }
 
             string strCommunity = string.Empty;
-            if (CrawlHelper.TrySubString1(context.Html, "小区：", "</tr>", out strCommunity))
+            if (CrawlHelper.TrySubString1(context.Html, "小区：", "</tr>", ref strCommunity))
             {
                 // An ASCII bracket suffix after the community name is dropped before the name is
                 // stored as AreaName.
                 if (strCommunity.Contains("("))
                 {
-                    CrawlHelper.TrySubString1(strCommunity, "", "(", out strCommunity);
+                    CrawlHelper.TrySubString1(strCommunity, "", "(", ref strCommunity);
                 }
                 data.AreaName = CrawlHelper.ClearHTML(strCommunity);  
             }
 
             string strAddress = string.Empty;
-            if (CrawlHelper.TrySubString1(context.Html, "地址：", "</tr>", out strAddress))
+            if (CrawlHelper.TrySubString1(context.Html, "地址：", "</tr>", ref strAddress))
             {
                 // The map link text "(地图)" is stripped from the address.
                 strAddress = CrawlHelper.ClearHtmlAndStrings(strAddress, "(地图)");
@@ -138,16 +138,16 @@ namespace HouseClient.WebInfoExtracter.Website
             string strAgent = string.Empty;
             // The agent block runs from de_pople to the next "clearfix" class. Name and phone are
             // searched only inside it.
-            if (CrawlHelper.TrySubString1(context.Html, "\"de_pople\"", "\"clearfix", out strAgent))
+            if (CrawlHelper.TrySubString1(context.Html, "\"de_pople\"", "\"clearfix", ref strAgent))
             {
                 string strAgentName = string.Empty;
-                if (CrawlHelper.TrySubString1(strAgent, "姓名：", "</li>", out strAgentName))
+                if (CrawlHelper.TrySubString1(strAgent, "姓名：", "</li>", ref strAgentName))
                 {
                     data.CustomerData.Customer = CrawlHelper.ClearHTML(strAgentName);  
                 }
 
                  string strAgentTel = string.Empty;
-                if (CrawlHelper.TrySubString1(strAgent, "电话：", "</li>", out strAgentTel))
+                if (CrawlHelper.TrySubString1(strAgent, "电话：", "</li>", ref strAgentTel))
                 {
                     data.CustomerData.CustomerTel = CrawlHelper.ClearHTML(strAgentTel);  
                 }
@@ -166,14 +166,14 @@ namespace HouseClient.WebInfoExtracter.Website
                 string strRoom = string.Empty;
                 // Fitment text ends at the next "楼层" label, so it depends on the fitment and floor
                 // fields being next to each other.
-                if (CrawlHelper.TrySubString1(strOtherInfo, "装修：", "楼层", out strRoom))
+                if (CrawlHelper.TrySubString1(strOtherInfo, "装修：", "楼层", ref strRoom))
                 {
                     data.FitmentType = CrawlHelper.ClearHTML(strRoom);  
                 }
 
                 //房屋朝向
                 string strHouseOri = string.Empty;
-                if (CrawlHelper.TrySubString1(strOtherInfo, "朝向：", "</tr>", out strHouseOri))
+                if (CrawlHelper.TrySubString1(strOtherInfo, "朝向：", "</tr>", ref strHouseOri))
                 {
                     data.HouseOri = CrawlHelper.ClearHTML(strHouseOri);  
                    
@@ -181,7 +181,7 @@ namespace HouseClient.WebInfoExtracter.Website
 
                 //配套设施
                 string strHouseHave = string.Empty;
-                if (CrawlHelper.TrySubString1(strOtherInfo, "配套：", "</tr>", out strHouseHave))
+                if (CrawlHelper.TrySubString1(strOtherInfo, "配套：", "</tr>", ref strHouseHave))
                 {
                     // The facilities are split on single spaces without removing empty entries, so
                     // repeated spaces add empty items.
@@ -191,11 +191,11 @@ namespace HouseClient.WebInfoExtracter.Website
                 
                 //房屋描述、看房日期
                 string strFYMS = null;
-                if (CrawlHelper.TrySubString1(context.Html, "\"FangyuanCon imageauto\"", "</div>", out strFYMS))
+                if (CrawlHelper.TrySubString1(context.Html, "\"FangyuanCon imageauto\"", "</div>", ref strFYMS))
                 {
                     // The cut starts at the div's class attribute, so the first ">" is skipped to
                     // reach the div's content.
-                    if(CrawlHelper.TrySubString1(strFYMS, ">", "", out strFYMS))
+                    if(CrawlHelper.TrySubString1(strFYMS, ">", "", ref strFYMS))
                         data.Content = CrawlHelper.ClearHTML(strFYMS);
                 }
 
@@ -203,7 +203,7 @@ namespace HouseClient.WebInfoExtracter.Website
                 HtmlElement elementImage = null;
                 // The same description div is searched again as an element so its img tags can be
                 // read as photos.
-                if (OpenlabHtmlHelper.TryGetHtmlElement(context.HtmlDocument, TryGetHEByTagEnum.属性, "div", "FangyuanCon imageauto", out elementImage))
+                if (OpenlabHtmlHelper.TryGetHtmlElement(context.HtmlDocument, TryGetHEByTagEnum.属性, "div", "FangyuanCon imageauto", ref elementImage))
                 {
                     List<HtmlElement> images = elementImage.GetElementsByTagName("img");
                     foreach (HtmlElement imageNode in images)

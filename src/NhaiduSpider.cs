@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Openlab.Utils.WebCrawl;
 using Openlab.Utils.Html;
 using System.Web;
 
@@ -111,9 +110,7 @@ namespace HouseClient.WebInfoExtracter.Website
 
                             HtmlElement dateEle = null;
 
-                            // This search starts from the outer table, not the current item, so
-                            // every entry gets the first dateline on the page.
-                            foreach (HtmlElement ele in div.GetElementsByTagName("div"))
+                            foreach (HtmlElement ele in item.GetElementsByTagName("div"))
                             {
                                 if (CrawlHelper.ContainsString(ele.GetAttributeString("class", ""), "dateline"))
                                 {

@@ -1,8 +1,6 @@
 using System;
 using System.Text;
-using Openlab.Utils.WebCrawl;
 using HouseClient;
-using HouseClient.DAL;
 using Openlab.Utils.Html;
 
 namespace HouseClient.WebInfoExtracter.Website

@@ -3,11 +3,9 @@ using System.Text;
 using System.Windows.Forms;
 using System.Collections.Generic;
 
-using Telvavex.SoftName;
 
 using Openlab.Utils;
 using Openlab.Utils.Html;
-using Openlab.Utils.TimeTest;
 
 using OpenlabHtmlElement = Openlab.Utils.Html.HtmlElement;
 
@@ -184,7 +182,7 @@ namespace HouseClient.WebInfoExtracter.Website
                 {
                     // Each image src is resolved against the page URL before it is added, so
                     // relative paths become absolute; a missing src starts as an empty string.
-                    List<OpenlabHtmlElement> imgList = context.HtmlDocument.GetElementsByTagName("img");
+                    List<OpenlabHtmlElement> imgList = container.GetElementsByTagName("img");
                     foreach (var img in imgList)
                     {
                         HouseImage houseImage = new HouseImage();
