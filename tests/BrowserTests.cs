@@ -118,5 +118,53 @@ namespace Tests
                 + " | 简装修 | 朝南 | 1999 | Share | 床 | 限女生。 | http://esf.house.inhe.net/upfile/102-1.jpg",
                 Collect(new InheSpiderForBrowser(), true, "http://esf.house.inhe.net/rent/502.html"));
         }
+
+        [Fact]
+        public void NdfdcSpiderForBrowserReadsARentPage()
+        {
+            Assert.Equal("Rent | 南门两室一厅精装出租 | 雨花区 | 天心花园 |  | 劳动路18号 | 王先生 | 13800000001 |  | 1500 | 75 | 2-1-1 | 5/7"
+                + " | 精装修 | 南北 | 0 | Whole | 空调,热水器,宽带 | 交通方便，拎包入住。 | http://www.ndfdc.com/upload/101-1.jpg,http://www.ndfdc.com/upload/101-2.jpg",
+                Collect(new NdfdcSpiderForBrowser(), true, "http://www.ndfdc.com/rent/101.html"));
+        }
+
+        [Fact]
+        public void QingdaonewsSpiderForBrowserReadsASalePage()
+        {
+            Assert.Equal("Sell | 河西三室两厅精装房出售 | 岳麓区 | 阳光小区 | 阳光 | 银盆岭路6号 | 陈先生 |  | http://house.qingdaonews.com/tel/201.gif | 85 | 120.5 | 3-2-2 | 12/18"
+                + " | 精装修 |  | 2010 | 0 | 车位,电梯,超市,公交 | 满五唯一。 | http://house.qingdaonews.com/photo/201-1.jpg,http://house.qingdaonews.com/photo/201-2.jpg",
+                Collect(new QingdaonewsSpiderForBrowser(), false, "http://house.qingdaonews.com/chushou/201.html"));
+        }
+
+        [Fact]
+        public void Zp365SpiderForBrowserReadsARentPage()
+        {
+            Assert.Equal("Rent | 南门两室一厅精装出租 |  | 天心 | 天心花园 | 劳动路18号 | 王先生 | 13800000001 |  | 1500 | 75 | 2-1-1 | 5/7"
+                + " | 精装修 | 南北 | 2008 | 0 |  | 交通方便，拎包入住。 | http://img.zp365.com/101-1.jpg,http://img.zp365.com/101-2.jpg",
+                Collect(new Zp365SpiderForBrowser(), true, "http://www.zp365.com/rent/101.html"));
+        }
+
+        [Fact]
+        public void WfinfoSpiderForBrowserReadsASalePageAndOnlyThePicturesOfTheListing()
+        {
+            Assert.Equal("Sell | 河西三室两厅精装房出售 | 岳麓区 | 阳光小区 |  | 银盆岭路6号 | 陈先生 | 13900000001 |  | 85 | 120.5 | 3-2-2 | 12/18"
+                + " | 精装修 |  | 2010 | 0 |  | 满五唯一。 | http://house.wfinfo.cn/upload/201-1.jpg,http://house.wfinfo.cn/upload/201-2.jpg",
+                Collect(new WfinfoSpiderForBrowser(), false, "http://house.wfinfo.cn/chushou/201.html"));
+        }
+
+        [Fact]
+        public void GuilinlifeSpiderForBrowserReadsASalePageAndDropsPicturesOfOtherSites()
+        {
+            Assert.Equal("Sell | 河西三室两厅精装房出售 | 岳麓区 | 阳光小区 |  | 银盆岭路6号 | 陈先生 |  | http://house.guilinlife.com/tel/201.gif | 85 | 120.5 | 3-2-2 | 12/18"
+                + " | 精装修 |  | 2010 | 0 |  | 满五唯一。 | http://img.guilinlife.com/201-1.jpg,http://img.guilinlife.com/201-2.jpg",
+                Collect(new GuilinlifeSpiderForBrowser(), false, "http://house.guilinlife.com/sale/201.html"));
+        }
+
+        [Fact]
+        public void ZzfcwSpiderForBrowserReadsARentPage()
+        {
+            Assert.Equal("Rent | 南门两室一厅精装出租 | 雨花区 | 天心花园 |  | 劳动路18号 | 王先生 | 13800000001 |  | 1500 | 75 | 2-1-1 | 0/0"
+                + " |  |  | 0 | 0 |  |  | ",
+                Collect(new ZzfcwSpiderForBrowser(), true, "http://www.zzfcw.com/rent/101.html"));
+        }
     }
 }
