@@ -29,7 +29,7 @@ namespace HouseClient
             }
             else if ((match = Regex.Match(text, @"(今天|昨天|前天)\s*(?:(\d{1,2}:\d{1,2}))?")).Success)
             {
-                date = today.AddDays(-"今天昨天前天".IndexOf(match.Groups[1].Value, StringComparison.Ordinal) / 2).ToString("yyyy-M-d");
+                date = today.AddDays(-Array.IndexOf(new[] { "今天", "昨天", "前天" }, match.Groups[1].Value)).ToString("yyyy-M-d");
             }
             else if ((match = Regex.Match(text, @"(\d{1,2}-\d{1,2})(?:\s+(\d{1,2}:\d{1,2}))?")).Success)
             {
