@@ -52,10 +52,12 @@ namespace SiteStandIn
                 {
                     return;
                 }
-                using (HttpListenerResponse response = context.Response)
-                {
-                    Serve(context.Request, response);
-                }
+                // One request a connection, said in Proxy-Connection too: Mono's client, talking to a proxy, heeds
+                // only that header, and would send its next request down a connection that the listener ends.
+                context.Response.KeepAlive = false;
+                context.Response.Headers["Proxy-Connection"] = "close";
+                Serve(context.Request, context.Response);
+                context.Response.Close();
             }
         }
 
