@@ -64,9 +64,8 @@ namespace HouseClient.WebInfoExtracter.Website
                 case SpiderType.二手房:
                     return GetSellResults(listpager);
                 default:
-                    // Only rent and sell are supported. The format string has no placeholder, so
-                    // the spider type never shows up in the message.
-                    throw new ArgumentException(string.Format("Unsupport type", listpager.Key.SpiderType));
+                    // Only rent and sell are supported.
+                    throw new ArgumentException(string.Format("Unsupport type {0}", listpager.Key.SpiderType));
             }
         }
 

@@ -62,7 +62,7 @@ namespace HouseClient.WebInfoExtracter.Website
                 case SpiderType.SellSpider:
                     return this.GetSellResults(listpager);
                 default:
-                    throw new Exception(string.Format("Unsupport type", listpager.Key.SpiderType));
+                    throw new Exception(string.Format("Unsupport type {0}", listpager.Key.SpiderType));
             }
 
         }

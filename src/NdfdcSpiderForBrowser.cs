@@ -183,9 +183,7 @@ namespace HouseClient.WebInfoExtracter.Website
                 string strHouseHave = string.Empty;
                 if (CrawlHelper.TrySubString1(strOtherInfo, "配套：", "</tr>", ref strHouseHave))
                 {
-                    // The facilities are split on single spaces without removing empty entries, so
-                    // repeated spaces add empty items.
-                    data.RentData.HouseHave.AddRange(strHouseHave.Split(new char[] { ' ' }));
+                    data.RentData.HouseHave.AddRange(strHouseHave.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
                 }
 
                 

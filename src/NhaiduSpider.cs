@@ -70,7 +70,7 @@ namespace HouseClient.WebInfoExtracter.Website
                 case SpiderType.SellSpider:
                     return this.GetSellResults(listpager);
                 default:
-                    throw new ArgumentException(string.Format("Unsupport type", listpager.Key.SpiderType));
+                    throw new ArgumentException(string.Format("Unsupport type {0}", listpager.Key.SpiderType));
             }
 
         }

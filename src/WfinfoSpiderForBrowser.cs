@@ -708,7 +708,7 @@ namespace HouseClient.WebInfoExtracter.Website
                     return GetSellResults(listpager);
                 default:
                     // Only rent and sale lists are handled; any other type throws.
-                    throw new ArgumentException(string.Format("Unsupport type", listpager.Key.SpiderType));
+                    throw new ArgumentException(string.Format("Unsupport type {0}", listpager.Key.SpiderType));
             }
         }
 
