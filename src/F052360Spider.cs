@@ -78,11 +78,11 @@ namespace HouseClient.WebInfoExtracter.Website
                         info.PageURL = ToolSet.GetAbsoluteUrl(titleLink.GetAttributeString("href", "").Trim(), listpager.RootUrl);
                         info.Title = titleLink.Text.Trim();
 
-                        List<HtmlElement> impotantNodes = node.GetElementsByTagName("li");
+                        List<HtmlElement> liNodes = node.GetElementsByTagName("li");
                                                 
                         // The posting time is taken from the last li in the listing, and a listing
                         // with no li fails here. A listing is kept only if this time parses.
-                        string strTime = impotantNodes[impotantNodes.Count - 1].Text;
+                        string strTime = liNodes[liNodes.Count - 1].Text;
 
                         if (PerDataExtracter.TryParseTime(strTime, ref info))
                         {

@@ -39,12 +39,12 @@ namespace HouseClient.WebInfoExtracter.Website
 
             if (OpenlabHtmlHelper.TryGetHtmlElement(listpager.CurrPageHtmlDoc, TryGetHEByTagEnum.IdEquals, "div", "pagination", ref pagerDiv))
             {
-                foreach (HtmlElement aIetm in pagerDiv.GetElementsByTagName("a"))
+                foreach (HtmlElement aItem in pagerDiv.GetElementsByTagName("a"))
                 {
-                    if (CrawlHelper.ContainsString(aIetm.Text, "下一页"))
+                    if (CrawlHelper.ContainsString(aItem.Text, "下一页"))
                     {
                         // The href is returned as written, so it must already be an absolute URL.
-                        url = aIetm.GetAttributeString("href", "");
+                        url = aItem.GetAttributeString("href", "");
                         break;
                     }
                 }
@@ -89,26 +89,26 @@ namespace HouseClient.WebInfoExtracter.Website
                         // stay relative.
                         house.PageURL = aItem.GetAttributeString("href", "");
                         house.Title = aItem.Text;
-                        string tmeStr = string.Empty;
+                        string timeStr = string.Empty;
                         // Only rows marked "(个人)" have a time match, so other rows are skipped.
-                        if (CrawlHelper.TrySubString1(trItem.HTML, "(个人)", "更新", ref tmeStr))
+                        if (CrawlHelper.TrySubString1(trItem.HTML, "(个人)", "更新", ref timeStr))
                         {
                             // Relative day words are replaced with dates, e.g. "昨天" on 2 March
                             // becomes 1 March in yyyy-MM-dd form, so that TryParseTime can read
                             // them.
-                            if (tmeStr.Contains("今天"))
+                            if (timeStr.Contains("今天"))
                             {
-                                tmeStr = tmeStr.Replace("今天", DateTime.Now.ToString("yyyy-MM-dd"));
+                                timeStr = timeStr.Replace("今天", DateTime.Now.ToString("yyyy-MM-dd"));
                             }
-                            else if (tmeStr.Contains("昨天"))
+                            else if (timeStr.Contains("昨天"))
                             {
-                                tmeStr = tmeStr.Replace("昨天", DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd"));
+                                timeStr = timeStr.Replace("昨天", DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd"));
                             }
-                            else if (tmeStr.Contains("前天"))
+                            else if (timeStr.Contains("前天"))
                             {
-                                tmeStr = tmeStr.Replace("前天", DateTime.Now.AddDays(-2).ToString("yyyy-MM-dd"));
+                                timeStr = timeStr.Replace("前天", DateTime.Now.AddDays(-2).ToString("yyyy-MM-dd"));
                             }
-                            if (PerDataExtracter.TryParseTime(tmeStr, ref house))
+                            if (PerDataExtracter.TryParseTime(timeStr, ref house))
                             {
                                 results.Add(house);
                             }

@@ -188,13 +188,13 @@ namespace HouseClient.WebInfoExtracter.Website
 
                 
                 //房屋描述、看房日期
-                string strFYMS = null;
-                if (CrawlHelper.TrySubString1(context.Html, "\"FangyuanCon imageauto\"", "</div>", ref strFYMS))
+                string strContent = null;
+                if (CrawlHelper.TrySubString1(context.Html, "\"FangyuanCon imageauto\"", "</div>", ref strContent))
                 {
                     // The cut starts at the div's class attribute, so the first ">" is skipped to
                     // reach the div's content.
-                    if(CrawlHelper.TrySubString1(strFYMS, ">", "", ref strFYMS))
-                        data.Content = CrawlHelper.ClearHTML(strFYMS);
+                    if(CrawlHelper.TrySubString1(strContent, ">", "", ref strContent))
+                        data.Content = CrawlHelper.ClearHTML(strContent);
                 }
 
                 //图片的获取

@@ -48,11 +48,11 @@ namespace HouseClient.WebInfoExtracter.Website
         {
             string url = string.Empty;
 
-            foreach (HtmlElement aIetm in listpager.CurrPageHtmlDoc.GetElementsByTagName("a"))
+            foreach (HtmlElement aItem in listpager.CurrPageHtmlDoc.GetElementsByTagName("a"))
             {
-                if (CrawlHelper.EqualsString(aIetm.Text, "下一页"))
+                if (CrawlHelper.EqualsString(aItem.Text, "下一页"))
                 {
-                    url = ToolSet.GetAbsoluteUrl(aIetm.GetAttributeString("href", ""), listpager.RootUrl);
+                    url = ToolSet.GetAbsoluteUrl(aItem.GetAttributeString("href", ""), listpager.RootUrl);
                     break;
                 }
             }

@@ -103,19 +103,18 @@ namespace HouseClient.WebInfoExtracter.Website
 
             }
 
-            string strArea = string.Empty;
             string strAdds = string.Empty;
-            string strRoadName = string.Empty;
-            if (CrawlHelper.TrySubString1(html, "小区：", "</td>", ref strRoadName))
+            string strCommunity = string.Empty;
+            if (CrawlHelper.TrySubString1(html, "小区：", "</td>", ref strCommunity))
             {
-                strRoadName = CrawlHelper.ClearHTML(strRoadName);
+                strCommunity = CrawlHelper.ClearHTML(strCommunity);
                 // Drops the bracketed suffix after the community name.
-                if (strRoadName.Contains("["))
+                if (strCommunity.Contains("["))
                 {
-                    CrawlHelper.TrySubString1(strRoadName, "", "[", ref strRoadName);
+                    CrawlHelper.TrySubString1(strCommunity, "", "[", ref strCommunity);
 
                 }
-                data.AreaName = strRoadName;
+                data.AreaName = strCommunity;
 
             }
 

@@ -243,9 +243,9 @@ namespace HouseClient.WebInfoExtracter.Website
                         {
                             HtmlDocument htmlDoc = HtmlDocument.Create(strImgList);
 
-                            foreach (HtmlElement tdHE in htmlDoc.GetElementsByTagName("img"))
+                            foreach (HtmlElement imgHE in htmlDoc.GetElementsByTagName("img"))
                             {
-                                HouseImage houseImage = PerDataExtracter.ParseHouseImageByImageHtmlElement(tdHE);
+                                HouseImage houseImage = PerDataExtracter.ParseHouseImageByImageHtmlElement(imgHE);
                                 data.AddPictureByHouseImage(houseImage);
                             }
                         }

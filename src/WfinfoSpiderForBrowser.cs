@@ -92,20 +92,20 @@ namespace HouseClient.WebInfoExtracter.Website
             string houseAgeString = string.Empty;
             string houseOriString = string.Empty;
             string fitmentString = string.Empty;
-            string highNameString = string.Empty;
-            if (CrawlHelper.TrySubString1(positionString, "小区：", "</td>", ref highNameString))
+            string placeString = string.Empty;
+            if (CrawlHelper.TrySubString1(positionString, "小区：", "</td>", ref placeString))
             {
-                data.AreaName = CrawlHelper.ClearHTML(highNameString);
+                data.AreaName = CrawlHelper.ClearHTML(placeString);
             }
-            // highNameString is reused by each lookup. Every assignment sits inside its own if, so
+            // placeString is reused by each lookup. Every assignment sits inside its own if, so
             // a failed lookup never writes a value left from an earlier one.
-            if (CrawlHelper.TrySubString1(positionString, "区域：", "</td>", ref highNameString))
+            if (CrawlHelper.TrySubString1(positionString, "区域：", "</td>", ref placeString))
             {
-                data.Wymc = CrawlHelper.ClearHTML(highNameString);
+                data.Wymc = CrawlHelper.ClearHTML(placeString);
             }
-            if (CrawlHelper.TrySubString1(positionString, "地段：", "</td>", ref highNameString))
+            if (CrawlHelper.TrySubString1(positionString, "地段：", "</td>", ref placeString))
             {
-                data.Address = CrawlHelper.ClearHTML(highNameString);
+                data.Address = CrawlHelper.ClearHTML(placeString);
             }
 
             string nameString = string.Empty;
@@ -343,20 +343,20 @@ namespace HouseClient.WebInfoExtracter.Website
                     data.FitmentType = CrawlHelper.ClearHTML(fitmentString);
                 }
 
-                OpenlabHtmlElement het = null;
+                OpenlabHtmlElement container = null;
 
-                if (OpenlabHtmlHelper.TryGetHtmlElement(context.HtmlDocument, TryGetHEByTagEnum.TagNameContainClass, "div", "bh", ref het))
+                if (OpenlabHtmlHelper.TryGetHtmlElement(context.HtmlDocument, TryGetHEByTagEnum.TagNameContainClass, "div", "bh", ref container))
                 {
-                    if (OpenlabHtmlHelper.TryGetHtmlElement(het, TryGetHEByTagEnum.TagNameContainClass, "div", "bd", ref het))
+                    if (OpenlabHtmlHelper.TryGetHtmlElement(container, TryGetHEByTagEnum.TagNameContainClass, "div", "bd", ref container))
                     {
-                        data.Content = het.HTML;
+                        data.Content = container.HTML;
                     }
                 }
 
 
-                if (OpenlabHtmlHelper.TryGetHtmlElement(context.HtmlDocument, TryGetHEByTagEnum.TagNameContainClass, "div", "bd picZS", ref het))
+                if (OpenlabHtmlHelper.TryGetHtmlElement(context.HtmlDocument, TryGetHEByTagEnum.TagNameContainClass, "div", "bd picZS", ref container))
                 {
-                    foreach (OpenlabHtmlElement item in het.GetElementsByTagName("img"))
+                    foreach (OpenlabHtmlElement item in container.GetElementsByTagName("img"))
                     {
                         HouseImage imageItem = PerDataExtracter.ParseHouseImageByImageHtmlElement(item);
 
@@ -463,15 +463,15 @@ namespace HouseClient.WebInfoExtracter.Website
                 // One space-separated part is used as is; with two parts only the second is kept,
                 // for example "住宅 3室2厅" gives "3室2厅". With zero or three or more parts the raw
                 // text, tags included, goes to the parser unchanged.
-                string[] parseCache = houseTypeString.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] houseTypeParts = houseTypeString.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
-                if (parseCache.Length == 1)
+                if (houseTypeParts.Length == 1)
                 {
-                    houseTypeString = CrawlHelper.ClearHTML(parseCache[0]);
+                    houseTypeString = CrawlHelper.ClearHTML(houseTypeParts[0]);
                 }
-                else if (parseCache.Length == 2)
+                else if (houseTypeParts.Length == 2)
                 {
-                    houseTypeString = CrawlHelper.ClearHTML(parseCache[1]);
+                    houseTypeString = CrawlHelper.ClearHTML(houseTypeParts[1]);
                 }
 
                 PerDataExtracter.TryParseHouseType1(houseTypeString, ref data);
@@ -482,15 +482,15 @@ namespace HouseClient.WebInfoExtracter.Website
             // here is the one that stays.
             if (CrawlHelper.TrySubString1(posString, "型：", "</dd>", ref houseTypeString))
             {
-                string[] parseCache = houseTypeString.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] houseTypeParts = houseTypeString.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
-                if (parseCache.Length == 1)
+                if (houseTypeParts.Length == 1)
                 {
-                    houseTypeString = CrawlHelper.ClearHTML(parseCache[0]);
+                    houseTypeString = CrawlHelper.ClearHTML(houseTypeParts[0]);
                 }
-                else if (parseCache.Length == 2)
+                else if (houseTypeParts.Length == 2)
                 {
-                    houseTypeString = CrawlHelper.ClearHTML(parseCache[1]);
+                    houseTypeString = CrawlHelper.ClearHTML(houseTypeParts[1]);
                 }
 
                 PerDataExtracter.TryParseHouseType1(houseTypeString, ref data);
@@ -512,18 +512,18 @@ namespace HouseClient.WebInfoExtracter.Website
             string houseAgeString = string.Empty;
             string houseOriString = string.Empty;
             string fitmentString = string.Empty;
-            string highNameString = string.Empty;
+            string placeString = string.Empty;
 
-            if (CrawlHelper.TrySubString1(posString, "小区：", "</dd>", ref highNameString))
+            if (CrawlHelper.TrySubString1(posString, "小区：", "</dd>", ref placeString))
             {
                 // The &nbsp; between the two names becomes ';' before tags are stripped, so the
                 // split below still finds it. The first part goes to Wymc and the second to
                 // AreaName. Any further parts are ignored.
-                highNameString = highNameString.Replace("&nbsp;", ";");
+                placeString = placeString.Replace("&nbsp;", ";");
 
-                highNameString = CrawlHelper.ClearHTML(highNameString);
+                placeString = CrawlHelper.ClearHTML(placeString);
 
-                string[] tmpStrings = highNameString.Split(new char[]{';'},StringSplitOptions.RemoveEmptyEntries);
+                string[] tmpStrings = placeString.Split(new char[]{';'},StringSplitOptions.RemoveEmptyEntries);
                 
                 if (tmpStrings.Length > 0)
                 {
@@ -535,19 +535,19 @@ namespace HouseClient.WebInfoExtracter.Website
                 }
             }
 
-            if (CrawlHelper.TrySubString1(posString, "址：", "</dd>", ref highNameString))
+            if (CrawlHelper.TrySubString1(posString, "址：", "</dd>", ref placeString))
             {
-                data.Address = CrawlHelper.ClearHTML(highNameString);
+                data.Address = CrawlHelper.ClearHTML(placeString);
             }
 
-            string htmlTitle2 = string.Empty;
+            string contactString = string.Empty;
 
-            CrawlHelper.TrySubString1(context.Html, "\"wrapers\"", "</div>", ref htmlTitle2);
+            CrawlHelper.TrySubString1(context.Html, "\"wrapers\"", "</div>", ref contactString);
 
             // CustomerName
             string nameString = string.Empty;
 
-            if (CrawlHelper.TrySubString1(htmlTitle2, "联系人：", "</dd>", ref nameString))
+            if (CrawlHelper.TrySubString1(contactString, "联系人：", "</dd>", ref nameString))
             {
 
                 // Only the text inside the parentheses after 联系人： is stored. Without parentheses
@@ -560,7 +560,7 @@ namespace HouseClient.WebInfoExtracter.Website
 
             // CustomerTel
             string telString = string.Empty;
-            if (CrawlHelper.TrySubString1(htmlTitle2, "电话：", "</dd>", ref telString))
+            if (CrawlHelper.TrySubString1(contactString, "电话：", "</dd>", ref telString))
             {
                 // Some pages show the phone number as a picture. In that case only the image URL,
                 // made absolute against the page, is stored, and CustomerTel stays unset.
@@ -682,7 +682,7 @@ namespace HouseClient.WebInfoExtracter.Website
 
         protected override string GetNextPageUrl(Listpager listpager)
         {
-            string str = string.Empty;
+            string url = string.Empty;
 
             // The first anchor whose text contains 下一页 gives the next page, resolved against
             // RootUrl. An empty string is returned when no such link exists.
@@ -690,12 +690,12 @@ namespace HouseClient.WebInfoExtracter.Website
             {
                 if (CrawlHelper.ContainsString(item.Text, "下一页"))
                 {
-                    str = item.GetAttributeString("href", "").GetAbsoluteUrl(listpager.RootUrl);
+                    url = item.GetAttributeString("href", "").GetAbsoluteUrl(listpager.RootUrl);
                     break;
                 }
             }
 
-            return str;
+            return url;
         }
 
         protected override List<RemindHouseInfo> GetInfoList(Listpager listpager)
@@ -733,15 +733,15 @@ namespace HouseClient.WebInfoExtracter.Website
             {
                 foreach (OpenlabHtmlElement item in bigDiv.GetElementsByTagName("li"))
                 {
-                    OpenlabHtmlElement inputElement = null;
+                    OpenlabHtmlElement linkElement = null;
                     // A list item counts only if it has an "a" element with class blue2. Its href,
                     // made absolute, and its text become the listing URL and title.
-                    if (OpenlabHtmlHelper.TryGetHtmlElement(item, TryGetHEByTagEnum.TagNameContainClass, "a", "blue2", ref inputElement))
+                    if (OpenlabHtmlHelper.TryGetHtmlElement(item, TryGetHEByTagEnum.TagNameContainClass, "a", "blue2", ref linkElement))
                     {
                         RemindHouseInfo houseInfo = new RemindHouseInfo(listpager.Key);
 
-                        houseInfo.PageURL = inputElement.GetAttributeString("href", string.Empty).Trim().GetAbsoluteUrl(listpager.RootUrl);
-                        houseInfo.Title = inputElement.Text.Trim();
+                        houseInfo.PageURL = linkElement.GetAttributeString("href", string.Empty).Trim().GetAbsoluteUrl(listpager.RootUrl);
+                        houseInfo.Title = linkElement.Text.Trim();
                         
                         OpenlabHtmlElement timeElement = null;
                         if (OpenlabHtmlHelper.TryGetHtmlElement(item, TryGetHEByTagEnum.TagNameContainClass, "div", "time", ref timeElement))
@@ -864,21 +864,21 @@ namespace HouseClient.WebInfoExtracter.Website
             }
 
             // other
-            string commName = string.Empty;
+            string placeString = string.Empty;
             // The district value ends where the next label 类型 starts, not at a tag.
-            if (CrawlHelper.TrySubString1(posString, "域：", "类型", ref commName))
+            if (CrawlHelper.TrySubString1(posString, "域：", "类型", ref placeString))
             {
-                data.Wymc = CrawlHelper.ClearHTML(commName);
+                data.Wymc = CrawlHelper.ClearHTML(placeString);
             }
-            if (CrawlHelper.TrySubString1(posString, "区：", "</tr>", ref commName))
+            if (CrawlHelper.TrySubString1(posString, "区：", "</tr>", ref placeString))
             {
-                data.AreaName = CrawlHelper.ClearHTML(commName);
+                data.AreaName = CrawlHelper.ClearHTML(placeString);
             }
-            if (CrawlHelper.TrySubString1(posString, "址：", "</tr>", ref commName))
+            if (CrawlHelper.TrySubString1(posString, "址：", "</tr>", ref placeString))
             {
                 // Tags are removed along with the "(", "地图" and ")" pieces that follow the address
                 // text.
-                data.Address = CrawlHelper.ClearHtmlAndStrings(commName, "(", "地图", ")");
+                data.Address = CrawlHelper.ClearHtmlAndStrings(placeString, "(", "地图", ")");
             }
 
             // Customer

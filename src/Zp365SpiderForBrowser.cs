@@ -74,11 +74,11 @@ namespace HouseClient.WebInfoExtracter.Website
                 PerDataExtracter.TryParsePrice(priceValue, ref data);
             }
 
-            string houseAreaLayer = string.Empty;
+            string buildArea = string.Empty;
             // 积： and 型： are the endings of the area and layout labels.
-            if (CrawlHelper.TrySubString1(div, "积：", "</td>", ref houseAreaLayer))
+            if (CrawlHelper.TrySubString1(div, "积：", "</td>", ref buildArea))
             {
-                PerDataExtracter.TryParseBuildArea(houseAreaLayer, ref data);
+                PerDataExtracter.TryParseBuildArea(buildArea, ref data);
             }
             string roomStr = string.Empty;
             if (CrawlHelper.TrySubString1(div, "型：", "</td>", ref roomStr))
@@ -97,29 +97,29 @@ namespace HouseClient.WebInfoExtracter.Website
 
             //小区
             {
-                string customerAreaText = string.Empty;
-                if (CrawlHelper.TrySubString1(div, "小区名称：", "</td>", ref customerAreaText))
+                string communityText = string.Empty;
+                if (CrawlHelper.TrySubString1(div, "小区名称：", "</td>", ref communityText))
                 {
-                    customerAreaText = CrawlHelper.ClearHTML(customerAreaText);
+                    communityText = CrawlHelper.ClearHTML(communityText);
                     // A full-width parenthesis splits "area（community）". The text before it goes
                     // to AreaName and the text inside goes to CommName. Without one, the whole
                     // text is the area.
-                    if (customerAreaText.Contains("（"))
+                    if (communityText.Contains("（"))
                     {
-                        CrawlHelper.TrySubString1(customerAreaText, "", "（", ref data.AreaName);
-                        CrawlHelper.TrySubString1(customerAreaText, "（", "）", ref data.CommName);
+                        CrawlHelper.TrySubString1(communityText, "", "（", ref data.AreaName);
+                        CrawlHelper.TrySubString1(communityText, "（", "）", ref data.CommName);
                     }
                     else
                     {
-                        data.AreaName = customerAreaText;
+                        data.AreaName = communityText;
                     }
                 }
                 // The variable is reused. If the address label is missing, it still holds the
                 // community text but that text is not stored as the address.
-                if (CrawlHelper.TrySubString1(div, "小区地址：", "</td>", ref customerAreaText))
+                if (CrawlHelper.TrySubString1(div, "小区地址：", "</td>", ref communityText))
                 {
-                    customerAreaText = CrawlHelper.ClearHTML(customerAreaText);
-                    data.Address = customerAreaText;
+                    communityText = CrawlHelper.ClearHTML(communityText);
+                    data.Address = communityText;
                 }
             }
 
@@ -163,10 +163,10 @@ namespace HouseClient.WebInfoExtracter.Website
                 }
                 //朝向
                 {
-                    string dispose = string.Empty;
-                    if (CrawlHelper.TrySubString1(context.Html, "朝向：", "</p>", ref dispose))
+                    string orientation = string.Empty;
+                    if (CrawlHelper.TrySubString1(context.Html, "朝向：", "</p>", ref orientation))
                     {
-                        data.HouseOri= CrawlHelper.ClearHTML(dispose);
+                        data.HouseOri= CrawlHelper.ClearHTML(orientation);
                     }
                 }
 
