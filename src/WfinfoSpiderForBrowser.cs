@@ -3,8 +3,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.Collections.Generic;
 
-
-using Openlab.Utils;
 using Openlab.Utils.Html;
 
 using OpenlabHtmlElement = Openlab.Utils.Html.HtmlElement;
@@ -14,7 +12,7 @@ namespace HouseClient.WebInfoExtracter.Website
     public class WfinfoSpiderForBrowser:HouseData
     {
         /// <summary>
-        /// WfinfoSpiderForBrowser
+        /// Fills this listing from a sale page shown in the browser.
         /// </summary>
         /// <param name="browser"></param>
         public override void GetSellData(WebBrowser browser)
@@ -22,7 +20,7 @@ namespace HouseClient.WebInfoExtracter.Website
             GetData(browser);
         }
         /// <summary>
-        /// WfinfoSpiderForBrowser
+        /// Fills this listing from a rent page shown in the browser.
         /// </summary>
         /// <param name="browser"></param>
         public override void GetRentData(WebBrowser browser)
@@ -194,17 +192,15 @@ namespace HouseClient.WebInfoExtracter.Website
             }
             #endregion
         }
-
-        public WfinfoSpiderForBrowser() { }
     }
 
     /// <summary>
-    /// Wf777SpiderForBrowser
+    /// Fills HouseData from a wf777.com listing page; pages are read as UTF-8.
     /// </summary>
     public class Wf777SpiderForBrowser : HouseData
     {
         /// <summary>
-        /// Wf777SpiderForBrowser
+        /// Fills this listing from a rent page shown in the browser.
         /// </summary>
         /// <param name="browser"></param>
         public override void GetRentData(WebBrowser browser)
@@ -212,7 +208,7 @@ namespace HouseClient.WebInfoExtracter.Website
             GetData(browser);
         }
         /// <summary>
-        /// Wf777SpiderForBrowser
+        /// Fills this listing from a sale page shown in the browser.
         /// </summary>
         /// <param name="browser"></param>
         public override void GetSellData(WebBrowser browser)
@@ -368,17 +364,15 @@ namespace HouseClient.WebInfoExtracter.Website
 
             }
         }
-
-        public Wf777SpiderForBrowser() { }
     }
 
     /// <summary>
-    /// GuilinlifeSpiderForBrowser
+    /// Fills HouseData from a guilinlife.com listing page; pages are read as gb2312.
     /// </summary>
     public class GuilinlifeSpiderForBrowser : HouseData
     {
         /// <summary>
-        /// GuilinlifeSpiderForBrowser
+        /// Fills this listing from a rent page shown in the browser.
         /// </summary>
         /// <param name="browser"></param>
         public override void GetRentData(WebBrowser browser)
@@ -386,7 +380,7 @@ namespace HouseClient.WebInfoExtracter.Website
             GetData(browser);
         }
         /// <summary>
-        /// GuilinlifeSpiderForBrowser
+        /// Fills this listing from a sale page shown in the browser.
         /// </summary>
         /// <param name="browser"></param>
         public override void GetSellData(WebBrowser browser)
@@ -644,12 +638,10 @@ namespace HouseClient.WebInfoExtracter.Website
             }
             #endregion
         }
-
-        public GuilinlifeSpiderForBrowser(){}
     }
 
     /// <summary>
-    /// FfwSpider
+    /// List spider for 2s.ffw.com.cn, decoded as gb2312. Detail pages go to FfwSpiderForBrowser.GetData.
     /// </summary>
     public class FfwSpider : Spider
     {
@@ -713,7 +705,7 @@ namespace HouseClient.WebInfoExtracter.Website
         }
 
         /// <summary>
-        /// FfwSpider
+        /// Reads the listings of a rent list page.
         /// </summary>
         /// <param name="listpager"></param>
         /// <returns></returns>
@@ -760,7 +752,7 @@ namespace HouseClient.WebInfoExtracter.Website
             return remindHouseInfos;
         }
         /// <summary>
-        /// FfwSpider
+        /// Reads the listings of a sale list page.
         /// </summary>
         /// <param name="listpager"></param>
         /// <returns></returns>
@@ -789,12 +781,12 @@ namespace HouseClient.WebInfoExtracter.Website
     }
 
     /// <summary>
-    /// ZzfcwSpiderForBrowser
+    /// Fills HouseData from a zzfcw.com listing page; pages are read as UTF-8.
     /// </summary>
     public class ZzfcwSpiderForBrowser : HouseData
     {
         /// <summary>
-        /// ZzfcwSpiderForBrowser
+        /// Fills this listing from a sale page shown in the browser.
         /// </summary>
         /// <param name="browser"></param>
         public override void GetSellData(WebBrowser browser)
@@ -802,7 +794,7 @@ namespace HouseClient.WebInfoExtracter.Website
             GetData(browser);
         }
         /// <summary>
-        /// ZzfcwSpiderForBrowser
+        /// Fills this listing from a rent page shown in the browser.
         /// </summary>
         /// <param name="browser"></param>
         public override void GetRentData(WebBrowser browser)
@@ -896,7 +888,5 @@ namespace HouseClient.WebInfoExtracter.Website
                 data.CustomerData.CustomerTel = CrawlHelper.ClearHTML(customerTel);
             }
         }
-
-        public ZzfcwSpiderForBrowser() { }
     }
 }
