@@ -102,9 +102,7 @@ namespace HouseClient.WebInfoExtracter.Website
         public List<RemindHouseInfo> GetSellResults(Listpager listpager)
         {
             // Sale lists are parsed exactly like rent lists.
-            List<RemindHouseInfo> result = GetRentResults(listpager);
-
-            return result;
+            return GetRentResults(listpager);
         }
 
         /// <summary>

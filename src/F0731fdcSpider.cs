@@ -136,9 +136,7 @@ namespace HouseClient.WebInfoExtracter.Website
         public List<RemindHouseInfo> GetSellResults(Listpager listpager)
         {
             // Sale lists use the same markup as rent lists.
-            List<RemindHouseInfo> result = GetRentResults(listpager);
-
-            return result;
+            return GetRentResults(listpager);
         }
 
         /// <summary>

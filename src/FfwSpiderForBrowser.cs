@@ -108,23 +108,22 @@ namespace HouseClient.WebInfoExtracter.Website
             string strArea = string.Empty;
             // Rent breadcrumbs carry one more leading item, so the district starts at index 2 for
             // rent and index 1 for sell. This depends on DataType being set above.
-            int strCommunityIndex = data.DataType == HouseDataType.Rent ? 2 : 1;
+            int communityIndex = data.DataType == HouseDataType.Rent ? 2 : 1;
             if (CrawlHelper.TrySubString1(context.Html, "\"loc\"", "</div>", ref strArea))
             {
                 if (CrawlHelper.TrySubString1(strArea, ">", "", ref strArea))
                 {
                      //租房或者二手房的信息的index值不一样
                     strArea = CrawlHelper.ClearHtmlAndStrings(strArea, "租房", "二手房");
-                    strCommunityIndex = data.DataType == HouseDataType.Rent ? 2 : 1;
 
                     // For example, splitting "A>B>C>D>E" for a rent page gives Wymc = "C" and
                     // CommName = "D,E". Missing trailing items are skipped.
                     string[] strArray = strArea.Split('>');
-                    if (strArray.Length > strCommunityIndex)data.Wymc = strArray[strCommunityIndex];//区域名称
-                    strCommunityIndex++;
-                    if (strArray.Length > strCommunityIndex)data.CommName = strArray[strCommunityIndex];//小区名称 
-                    strCommunityIndex++;
-                    if (strArray.Length > strCommunityIndex)data.CommName += "," + strArray[strCommunityIndex];//小区名称                     
+                    if (strArray.Length > communityIndex)data.Wymc = strArray[communityIndex];//区域名称
+                    communityIndex++;
+                    if (strArray.Length > communityIndex)data.CommName = strArray[communityIndex];//小区名称 
+                    communityIndex++;
+                    if (strArray.Length > communityIndex)data.CommName += "," + strArray[communityIndex];//小区名称                     
                 }
             }
             //租售区域

@@ -66,9 +66,7 @@ namespace HouseClient.WebInfoExtracter.Website
             string strOtherInfo = string.Empty;
             // strOtherInfo holds the block from house_info up to the agent box. The price, area,
             // type, floor and browser-only fields below search only inside it.
-            if (CrawlHelper.TrySubString1(context.Html, "\"house_info\"", "\"de_pople\"", ref strOtherInfo))
-            {
-            }
+            CrawlHelper.TrySubString1(context.Html, "\"house_info\"", "\"de_pople\"", ref strOtherInfo);
 
             //租金、面积、户型、楼层
             string strPrice = string.Empty;
@@ -203,8 +201,7 @@ namespace HouseClient.WebInfoExtracter.Website
                 // read as photos.
                 if (OpenlabHtmlHelper.TryGetHtmlElement(context.HtmlDocument, TryGetHEByTagEnum.属性, "div", "FangyuanCon imageauto", ref elementImage))
                 {
-                    List<HtmlElement> images = elementImage.GetElementsByTagName("img");
-                    foreach (HtmlElement imageNode in images)
+                    foreach (HtmlElement imageNode in elementImage.GetElementsByTagName("img"))
                     {
                         data.AddPictureByHouseImage(PerDataExtracter.ParseHouseImageByImageHtmlElement(imageNode));
                     }

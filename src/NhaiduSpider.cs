@@ -137,8 +137,7 @@ namespace HouseClient.WebInfoExtracter.Website
 
         public List<RemindHouseInfo> GetSellResults(Listpager listpager)
         {
-            List<RemindHouseInfo> results = this.GetRentResults(listpager);
-            return results;
+            return this.GetRentResults(listpager);
         }
 
         protected override RemindHouseInfo GetInfo(RemindHouseInfo info)

@@ -133,8 +133,7 @@ namespace HouseClient.WebInfoExtracter.Website
         public List<RemindHouseInfo> GetSellResults(Listpager listpager)
         {
             // Sale result pages are parsed with exactly the same rules as rent result pages.
-            List<RemindHouseInfo> results = GetRentResults(listpager);
-            return results;
+            return GetRentResults(listpager);
         }
 
         protected override RemindHouseInfo GetInfo(RemindHouseInfo info)

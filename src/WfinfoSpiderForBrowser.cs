@@ -180,8 +180,7 @@ namespace HouseClient.WebInfoExtracter.Website
                 {
                     // Each image src is resolved against the page URL before it is added, so
                     // relative paths become absolute; a missing src starts as an empty string.
-                    List<OpenlabHtmlElement> imgList = container.GetElementsByTagName("img");
-                    foreach (var img in imgList)
+                    foreach (var img in container.GetElementsByTagName("img"))
                     {
                         HouseImage houseImage = new HouseImage();
                         houseImage.Image = img.GetAttributeString("src", "");
@@ -759,9 +758,7 @@ namespace HouseClient.WebInfoExtracter.Website
         public List<RemindHouseInfo> GetSellResults(Listpager listpager)
         {
             // Sale result pages are parsed by exactly the same rules as rent pages.
-            List<RemindHouseInfo> remindHouseInfos = GetRentResults(listpager);
-
-            return remindHouseInfos;
+            return GetRentResults(listpager);
         }
 
         protected override RemindHouseInfo GetInfo(RemindHouseInfo info)
