@@ -98,30 +98,23 @@ namespace HouseClient.WebInfoExtracter.Website
                         HtmlElement a = null;
                         if (OpenlabHtmlHelper.TryGetTopHtmlElement(h3, "a", ref a))
                         {
-                            Regex regex;
-                            Match match;
+                            RemindHouseInfo info = new RemindHouseInfo(listpager.Key);
+                            info.PageURL = ToolSet.GetAbsoluteUrl(a.GetAttributeString("href", string.Empty).Trim(), listpager.RootUrl);
+                            info.Title = a.Text.Trim();
 
+                            // Accepts either the publish-date or the update-time label,
+                            // followed by a year-month-day date of up to four, two and two
+                            // digits.
+                            const string regStr = @"<p>(?<1>发布日期|更新时间)：<em>(?<data>\d{1,4}-\d{1,2}-\d{1,2})</em>";
+                            Regex regex = new Regex(regStr, RegexOptions.Singleline | RegexOptions.Compiled);
+                            Match match = regex.Match(li.HTML);
+
+                            // A listing without a recognisable date is dropped rather than
+                            // added undated.
+                            if (match.Success)
                             {
-                                RemindHouseInfo info = new RemindHouseInfo(listpager.Key);
-                                info.PageURL = ToolSet.GetAbsoluteUrl(a.GetAttributeString("href", string.Empty).Trim(), listpager.RootUrl);
-                                info.Title = a.Text.Trim();
-
-                                {
-                                    // Accepts either the publish-date or the update-time label,
-                                    // followed by a year-month-day date of up to four, two and two
-                                    // digits.
-                                    const string regStr = @"<p>(?<1>发布日期|更新时间)：<em>(?<data>\d{1,4}-\d{1,2}-\d{1,2})</em>";
-                                    regex = new Regex(regStr, RegexOptions.Singleline | RegexOptions.Compiled);
-                                    match = regex.Match(li.HTML);
-
-                                    // A listing without a recognisable date is dropped rather than
-                                    // added undated.
-                                    if (match.Success)
-                                    {
-                                        PerDataExtracter.TryParseTime(match.Groups["data"].Value, ref info);
-                                        results.Add(info);
-                                    }
-                                }
+                                PerDataExtracter.TryParseTime(match.Groups["data"].Value, ref info);
+                                results.Add(info);
                             }
                         }
                     }
