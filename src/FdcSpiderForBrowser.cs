@@ -26,7 +26,7 @@ namespace HouseClient.WebInfoExtracter.Website
 
         public void GetData(System.Windows.Forms.WebBrowser browser)
         {
-            // Pages from this site are read as UTF-8; the other browser parsers here use gb2312.
+            // Pages from this site are read as UTF-8.
             CollectContext context = new CollectContext(browser,System.Text.Encoding.UTF8);
 
             GetData(context, this);   
@@ -179,7 +179,7 @@ namespace HouseClient.WebInfoExtracter.Website
             ///以下的是体现差异的部分
             if (context.IsBrowser)
             {
-                //租ライ墒
+                //租赁方式
                 if (CrawlHelper.ContainsString(strHtml, "整租"))
                 {
                     data.RentData.RentType = RentType.Whole;

@@ -156,7 +156,7 @@ namespace HouseClient.WebInfoExtracter.Website
             //浏览器特有解析
             if (context.IsBrowser)
             {
-                //租ライ墒
+                //租赁方式
                 if (strOtherInfo.Contains("整租"))
                     data.RentData.RentType = RentType.Whole;
 

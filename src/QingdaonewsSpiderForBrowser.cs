@@ -172,7 +172,7 @@ namespace HouseClient.WebInfoExtracter.Website
 
 
 
-            #region 需要WebBorwser加载源码才有如下数据
+            #region 需要WebBrowser加载源码才有如下数据
 
 
             // These fields appear only in source rendered by the browser, so a downloaded page
